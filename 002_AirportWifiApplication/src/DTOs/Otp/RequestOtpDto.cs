@@ -1,0 +1,6 @@
+namespace AirportWifi.Application.DTOs.Otp;
+
+public class RequestOtpDto
+{
+    public string MobileNumber { get; set; }
+}

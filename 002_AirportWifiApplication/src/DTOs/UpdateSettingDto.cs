@@ -1,0 +1,6 @@
+namespace AirportWifi.Application.DTOs;
+
+public class UpdateSettingDto
+{
+    public string Value { get; set; }
+}

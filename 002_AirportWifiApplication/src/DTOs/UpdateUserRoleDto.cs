@@ -1,0 +1,6 @@
+namespace AirportWifi.Application.DTOs;
+
+public class UpdateUserRoleDto
+{
+    public string Role { get; set; }
+}

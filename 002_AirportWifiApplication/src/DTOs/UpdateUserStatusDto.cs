@@ -1,0 +1,6 @@
+namespace AirportWifi.Application.DTOs;
+
+public class UpdateUserStatusDto
+{
+    public bool IsActive { get; set; }
+}
