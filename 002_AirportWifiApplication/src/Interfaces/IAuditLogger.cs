@@ -8,6 +8,6 @@ namespace AirportWifi.Application.Interfaces
         /// <summary>
         /// Old and new values are optional, so creations and deletions can log only one side.
         /// </summary>
-        Task LogAsync(string action, string entityName, string entityId, object? oldValues, object? newValues, CancellationToken cancellationToken = default);
+        Task LogAsync(string action, string entityName, string entityId, object? oldValues = null, object? newValues = null, CancellationToken cancellationToken = default);
     }
 }

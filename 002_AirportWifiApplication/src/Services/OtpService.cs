@@ -121,7 +121,7 @@ public class OtpService : IOtpService
 
         if (otpRequest.AttemptCount >= otpRequest.MaxAttempts)
         {
-            otpRequest.Status = OtpStatus.Blocked;
+            otpRequest.Status = OtpStatus.Failed;
             _otpRepository.Update(otpRequest);
             await _otpRepository.SaveChangesAsync(cancellationToken);
 
@@ -135,7 +135,7 @@ public class OtpService : IOtpService
 
             if (otpRequest.AttemptCount >= otpRequest.MaxAttempts)
             {
-                otpRequest.Status = OtpStatus.Blocked;
+                otpRequest.Status = OtpStatus.Failed;
             }
 
             _otpRepository.Update(otpRequest);
@@ -156,7 +156,7 @@ public class OtpService : IOtpService
 
         var session = new WifiSession
         {
-            AuthMethod = AuthMethod.Otp,
+            AuthMethod = AuthMethod.SmsOtp,
             DeviceMacAddress = otpRequest.DeviceMacAddress ?? $"web-{Guid.NewGuid():N}"[..17],
             IpAddress = ipAddress,
             Status = SessionStatus.Active,
@@ -173,7 +173,7 @@ public class OtpService : IOtpService
 
         await _authLogRepository.AddAsync(new AuthenticationLog
         {
-            Method = AuthMethod.Otp,
+            Method = AuthMethod.SmsOtp,
             Result = LogResult.Success,
             Identifier = mobileNumber,
             IpAddress = ipAddress
@@ -192,7 +192,7 @@ public class OtpService : IOtpService
     {
         await _authLogRepository.AddAsync(new AuthenticationLog
         {
-            Method = AuthMethod.Otp,
+            Method = AuthMethod.SmsOtp,
             Result = LogResult.Failure,
             Identifier = mobileNumber,
             IpAddress = ipAddress,

@@ -69,4 +69,19 @@ namespace AirportWifi.Application.DTOs.Lounges
         public bool IsActive { get; set; } = true;
         public string? ManagerUserId { get; set; }
     }
+
+    public class CreateAccessPointDto
+    {
+        public string Name { get; set; }
+        public string? SsidBroadcast { get; set; }
+        public string MacAddress { get; set; }
+        public string IpAddress { get; set; }
+        public string? Location { get; set; }
+        public int LoungeId { get; set; }
+    }
+
+    public class UpdateAccessPointDto : CreateAccessPointDto
+    {
+        public bool IsOnline { get; set; }
+    }
 }

@@ -1,6 +1,6 @@
 namespace AirportWifi.Domain.Constants;
 
-public static class PolicyNames
+public static class AppPolicies
 {
     /// <summary>
     /// Each name equals its own identifier via nameof, so renaming a constant also changes its
