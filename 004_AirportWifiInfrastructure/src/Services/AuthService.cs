@@ -18,6 +18,8 @@ namespace AirportWifi.Infrastructure.Services;
 /// </summary>
 public class AuthService : IAuthService
 {
+    private const string InactiveReason = "User is inactive.";
+
     private readonly UserManager<ApplicationUser> _userManager;
     private readonly ITokenService _tokenService;
     private readonly IRefreshTokenStore _refreshTokenStore;
@@ -43,7 +45,7 @@ public class AuthService : IAuthService
         var user = await _userManager.FindByNameAsync(request.UserName);
         var failureReason = user is null ? "Unknown user."
             : !await _userManager.CheckPasswordAsync(user, request.Password) ? "Wrong password."
-            : !user.IsActive ? "User is inactive."
+            : !user.IsActive ? InactiveReason
             : null;
 
         // One authentication log row per attempt, successful or not.
@@ -61,7 +63,7 @@ public class AuthService : IAuthService
         if (failureReason is not null)
         {
             throw new AuthenticationFailedException(
-                failureReason == "User is inactive." ? "This account is disabled." : "Invalid user name or password.");
+                failureReason == InactiveReason ? "This account is disabled." : "Invalid user name or password.");
         }
 
         var response = await IssueTokensAsync(user!);

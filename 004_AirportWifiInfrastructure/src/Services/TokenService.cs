@@ -1,7 +1,6 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Security.Cryptography;
-using System.Text;
 using AirportWifi.Application.Interfaces;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.Extensions.Configuration;
@@ -11,8 +10,8 @@ using Microsoft.IdentityModel.Tokens;
 namespace AirportWifi.Infrastructure.Services;
 
 /// <summary>
-/// Signs access tokens with the Jwt settings; an expired token is read back with the same checks
-/// as the bearer scheme, lifetime aside.
+/// Signs access tokens with the bearer scheme's key, issuer and audience; an expired token is read
+/// back with the same checks, lifetime aside.
 /// </summary>
 public class TokenService : ITokenService
 {
@@ -31,22 +30,28 @@ public class TokenService : ITokenService
         claims.AddRange(roles.Select(role => new Claim(ClaimTypes.Role, role)));
 
         var expiresAt = DateTime.UtcNow.AddMinutes(_configuration.GetValue("Jwt:AccessTokenMinutes", 60));
-        var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_configuration["Jwt:Key"]!));
+        var parameters = BearerParameters;
         var token = new JwtSecurityToken(
-            _configuration["Jwt:Issuer"],
-            _configuration["Jwt:Audience"],
+            parameters.ValidIssuer,
+            parameters.ValidAudience,
             claims,
             expires: expiresAt,
-            signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256));
+            signingCredentials: new SigningCredentials(parameters.IssuerSigningKey, SecurityAlgorithms.HmacSha256));
 
         return (new JwtSecurityTokenHandler().WriteToken(token), expiresAt);
     }
+
+    /// <summary>
+    /// The bearer scheme's key, issuer and audience, set up once in Program.
+    /// </summary>
+    private TokenValidationParameters BearerParameters =>
+        _jwtOptions.Get(JwtBearerDefaults.AuthenticationScheme).TokenValidationParameters;
 
     public string GenerateRefreshToken() => Convert.ToBase64String(RandomNumberGenerator.GetBytes(64));
 
     public ClaimsPrincipal? GetPrincipalFromExpiredToken(string token)
     {
-        var parameters = _jwtOptions.Get(JwtBearerDefaults.AuthenticationScheme).TokenValidationParameters.Clone();
+        var parameters = BearerParameters.Clone();
         parameters.ValidateLifetime = false;
 
         try
