@@ -36,9 +36,10 @@ public class LoungesController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<ApiResponse<List<LoungeDto>>>> GetAll(CancellationToken cancellationToken)
     {
-        // Access points are eagerly loaded so ToDto can list them; soft-deleted ones are filtered
-        // out there, not in the query.
+        // Soft-deleted lounges are left out here; access points are eagerly loaded so ToDto can
+        // list them, and soft-deleted ones are filtered out there, not in the query.
         var lounges = await _db.Lounges
+            .Where(l => !l.IsDeleted)
             .Include(l => l.AccessPoints)
             .OrderBy(l => l.Name)
             .ToListAsync(cancellationToken);

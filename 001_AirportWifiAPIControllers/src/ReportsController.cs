@@ -110,8 +110,9 @@ public class ReportsController : ControllerBase
                 .ToList()
         };
 
-        // Lounge usage — a snapshot of availability that does not depend on `days`
+        // Lounge usage — a snapshot of availability that does not depend on `days`; deleted lounges are left out
         var lounges = await _db.Lounges
+            .Where(l => !l.IsDeleted)
             .Include(l => l.AccessPoints)
             .OrderBy(l => l.Name)
             .ToListAsync(cancellationToken);

@@ -99,13 +99,15 @@ public class StaffTests : IClassFixture<ApiFactory>
 
         var listed = (await DataAsync(admin.GetAsync("/api/lounges"))).AsArray().Single(l => (int)l!["id"]! == loungeId)!;
         await admin.DeleteAsync($"/api/lounges/{loungeId}");
-        var deleted = (await DataAsync(admin.GetAsync("/api/lounges"))).AsArray().Single(l => (int)l!["id"]! == loungeId)!;
+        var afterDelete = await DataAsync(admin.GetAsync("/api/lounges"));
+        using var scope = _factory.Services.CreateScope();
+        var accessPoint = scope.ServiceProvider.GetRequiredService<AirportWifiDbContext>().AccessPoints.Single(ap => ap.LoungeId == loungeId);
 
         Assert.Equal(HttpStatusCode.BadRequest, unknownManager.StatusCode);
         Assert.Equal("Lou Boss", (string)listed["managerName"]!);
         Assert.Equal("AP-G", (string)listed["accessPoints"]![0]!["name"]!);
-        Assert.False((bool)deleted["isActive"]!);
-        Assert.Empty(deleted["accessPoints"]!.AsArray());
+        Assert.DoesNotContain(afterDelete.AsArray(), l => (int)l!["id"]! == loungeId);
+        Assert.True(accessPoint.IsDeleted && !accessPoint.IsOnline);
     }
 
     [Fact]

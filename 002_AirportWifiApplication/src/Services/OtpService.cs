@@ -90,6 +90,7 @@ public class OtpService : IOtpService
         if (!sendResult.Success)
         {
             _logger.LogWarning("SMS send failed for {MobileNumber}: {Error}", mobileNumber, sendResult.ErrorDetails);
+            throw new InvalidOperationException("The verification code could not be sent. Please try again.");
         }
     }
 

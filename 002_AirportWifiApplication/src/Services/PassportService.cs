@@ -48,7 +48,7 @@ public class PassportService : IPassportService
         var passport = new PassportDetails
         {
             WifiSessionId = session.Id,
-            PassportNumber = request.PassportNumber,
+            PassportNumber = request.PassportNumber.Trim(),
             FullName = request.FullName,
             Nationality = request.Nationality,
             DateOfBirth = request.DateOfBirth,
