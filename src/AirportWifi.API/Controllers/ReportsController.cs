@@ -28,12 +28,12 @@ public class ReportsController : ControllerBase
         // Zero, negative or omitted days fall back to 30, and larger values are capped at 365, so
         // window is always between 1 and 365.
         var window = days <= 0 ? 30 : Math.Clamp(days, 1, 365);
-        var since = DateTime.UtcNow;
+        var now = DateTime.UtcNow;
         // Truncating to midnight makes every trend key a bare date that matches the GroupBy keys
         // below; today's partial day is still included.
-        var until = since.Date;
+        var today = now.Date;
         // The minus one makes the window count today, so days=7 on the 10th starts on the 4th.
-        var start = until.AddDays(-(window - 1));
+        var start = today.AddDays(-(window - 1));
 
         // Session trend — group by calendar date, fill missing days with 0
         var sessionDates = await _db.WifiSessions
@@ -50,7 +50,7 @@ public class ReportsController : ControllerBase
         var trend = new List<DailyCountDto>();
         // The bounds are inclusive, so this yields exactly window entries, with days that have no
         // sessions reported as 0.
-        for (var d = start; d <= until; d = d.AddDays(1))
+        for (var d = start; d <= today; d = d.AddDays(1))
         {
             trend.Add(new DailyCountDto
             {

@@ -5,7 +5,7 @@ namespace AirportWifi.Application.Interfaces
 {
     public interface ITokenService
     {
-        (string Token, System.DateTime ExpiresAtUtc) GenerateAccessToken(string userId, string userName, IEnumerable<string> roles);
+        (string Token, DateTime ExpiresAtUtc) GenerateAccessToken(string userId, string userName, IEnumerable<string> roles);
         string GenerateRefreshToken();
         /// <summary>
         /// Reads claims from a token even after it has expired, which the refresh flow relies on;

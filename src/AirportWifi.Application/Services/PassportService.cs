@@ -3,6 +3,7 @@ using AirportWifi.Application.Interfaces;
 using AirportWifi.Domain.Entities;
 using AirportWifi.Domain.Enums;
 using AirportWifi.Domain.Interfaces;
+using AirportWifi.Shared.Exceptions;
 
 namespace AirportWifi.Application.Services;
 
@@ -117,7 +118,7 @@ public class PassportService : IPassportService
 
         await _authLogRepository.SaveChangesAsync(cancellationToken);
 
-        throw new AirportWifi.Shared.Exceptions.AuthenticationFailedException(
+        throw new AuthenticationFailedException(
             $"This passport already has an active Wi-Fi session (expires {activeSession.ExpiresAt:HH:mm} UTC). " +
             "Please use your existing connection instead of scanning again.");
     }
